@@ -50,7 +50,7 @@ public sealed class StoredMessage
         SourceEndpoint = message.SourceEndpoint,
         TargetProtocol = message.TargetProtocol,
         ContentType = message.ContentType,
-        HeadersJson = JsonSerializer.Serialize((IDictionary<string, string>)message.Headers),
+        HeadersJson = JsonSerializer.Serialize(message.Headers),
         Payload = message.Payload,
         Timestamp = message.Timestamp,
     };
