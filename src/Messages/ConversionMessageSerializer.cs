@@ -18,8 +18,7 @@ public static class ConversionMessageSerializer
 
     public static byte[] Serialize(ConversionMessage message)
     {
-        var dto = new MessageDto(message);
-        return JsonSerializer.SerializeToUtf8Bytes(dto, Options);
+        return JsonSerializer.SerializeToUtf8Bytes(new MessageDto(message), Options);
     }
 
     public static ConversionMessage Deserialize(byte[] data)
