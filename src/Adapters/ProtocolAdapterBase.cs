@@ -24,8 +24,7 @@ public abstract class ProtocolAdapterBase : IProtocolAdapter
         Func<ConversionMessage, CancellationToken, Task>? handler = MessageReceived;
         if (handler is null) return;
 
-        foreach (Func<ConversionMessage, CancellationToken, Task> item in handler.GetInvocationList()
-                                                                   .Cast<Func<ConversionMessage, CancellationToken, Task>>())
+        foreach (Func<ConversionMessage, CancellationToken, Task> item in handler.GetInvocationList())
         {
             await item(message, cancellationToken).ConfigureAwait(false);
         }
